@@ -47,11 +47,12 @@ namespace InfoBlende2
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Configuration));
                 // Reads in the system ANSI code page to match DefaultConfig, not in UTF-8. The
-                // reader is not closed if Deserialize throws.
-                StreamReader reader = new StreamReader(file, System.Text.Encoding.Default);
-                Configuration c = (Configuration)serializer.Deserialize(reader);
-                reader.Close();
-                return c;
+                // reader is closed also when Deserialize throws.
+                using (StreamReader reader = new StreamReader(file, System.Text.Encoding.Default))
+                {
+                    Configuration c = (Configuration)serializer.Deserialize(reader);
+                    return c;
+                }
             }
             catch (Exception e)
             {

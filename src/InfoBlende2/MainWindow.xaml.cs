@@ -76,17 +76,17 @@ namespace InfoBlende2
                 this.Left = 0;
             }
 
-            // Sizes the text from the configured size, not the clamped one. With 750 x 500 the
-            // text gets 700 x 290, or 270 when an accept text is set.
-            labelText.Width = ic.Config.Width - 50;
-            labelText.Height = ic.Config.Height - 210;
+            // Sizes the text from the clamped window size. With 750 x 500 the text gets 700 x 290,
+            // or 270 when an accept text is set.
+            labelText.Width = this.Width - 50;
+            labelText.Height = this.Height - 210;
 
-            labelHeadline.Width = ic.Config.Width - 50;
+            labelHeadline.Width = this.Width - 50;
 
             if (ic.Config.AcceptText.Trim().Length > 0)
             {
                 labelText.Height = labelText.Height - 20;
-                checkBoxAccept.Width = ic.Config.Width - 54;
+                checkBoxAccept.Width = this.Width - 54;
                 textBlockCombo.Width = checkBoxAccept.Width - 20;
             }
         }
@@ -233,6 +233,7 @@ namespace InfoBlende2
             else
             {
                 String TextBlock;
+                String color = "";
                 int type = 0;
                 int oldpos = 0;
                 // Scans the text for tags and sums a bit per open tag: 1 for bold, 2 for
@@ -241,6 +242,13 @@ namespace InfoBlende2
                 // equal to the length flushes the trailing text.
                 for (int pos = 0; pos <= text.Length; pos++)
                 {
+                    // Inside a colour, a block that starts after another tag gets the colour
+                    // value and ']' in front again, so every block with a sum of 4 to 7 has them.
+                    if (oldpos == pos && type >= 4 && type < 8 && !text.Substring(pos - 3, 3).Equals("[c="))
+                    {
+                        text = text.Insert(pos, color);
+                    }
+
                     if (pos == text.Length)
                     {
                         TextBlock = text.Substring(oldpos, pos - oldpos);
@@ -281,7 +289,7 @@ namespace InfoBlende2
                             {
                                 fBlocks.Add(new TextFormatBlock(TextBlock, type));
                             }
-                            text.Substring(pos + 3, 7);
+                            color = text.Substring(pos + 3).Split(new char[] { ']' }, 2)[0] + "]";
                             // Only the three characters "[c=" are skipped, so the block text keeps
                             // the colour value and its closing bracket, for example "#FF0000]Red".
                             // The render step splits this at the first ']'.
